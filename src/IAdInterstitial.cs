@@ -1,0 +1,9 @@
+namespace AppMapDFv2
+{
+    public interface IAdInterstitial
+    {
+        void LoadAd();
+        void ShowAd();
+        int InterIsLoaded();
+    }
+}
