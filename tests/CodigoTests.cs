@@ -36,7 +36,7 @@ namespace AppMapDFv2.Tests
             Grid Rejilla(double opacidad, string fuente, Color fondo)
             {
                 var grid = new Grid { BackgroundColor = fondo };
-                grid.Children.Add(new Image { Opacity = opacidad, Source = fuente, BackgroundColor = fondo });
+                grid.Children.Add(new StackLayout { Children = { new Image { Opacity = opacidad, Source = fuente, BackgroundColor = fondo } } });
                 return grid;
             }
             var original = Rejilla(0.3, "CDMX_Metro.png", Color.White);
@@ -44,11 +44,11 @@ namespace AppMapDFv2.Tests
 
             new CloneFull().ClonarCampos(original, original.GetType().GetProperties(), clon);
 
-            var imagen = (Image)clon.Children[0];
+            var imagen = (Image)((StackLayout)clon.Children[0]).Children[0];
             Assert.Equal(0.3, imagen.Opacity);
             Assert.Equal("CDMX_Metro.png", imagen.Source.File);
             Assert.Equal(Color.Black, imagen.BackgroundColor);
-            Assert.Same(clon, imagen.Parent);
+            Assert.Same(clon.Children[0], imagen.Parent);
         }
     }
 }

@@ -86,10 +86,10 @@ namespace AppMapDFv2
             Task.Run(() =>
             {
                 Task.Delay(200).Wait();
-                this.scrollMaps.ScrollToAsync(x, y, false);
 
                 MainThread.InvokeOnMainThreadAsync(() =>
                 {
+                    this.scrollMaps.ScrollToAsync(x, y, false);
                     this.panLock.IsVisible = false;
                 });
             });

@@ -35,7 +35,7 @@ namespace AppMapDFv2.Tool
                 {
                     if (prop.Name == "Children")
                     {
-                        if (sender.GetType().Name == "Layout")
+                        if (sender is Layout)
                         {
                             IReadOnlyList<Element> children = (sender as Layout).Children;
                             IReadOnlyList<Element> childrenClone = (clon as Layout).Children;
