@@ -18,7 +18,6 @@ namespace AppMapDFv2
         Layout<View> btn;
         double x;
         double y;
-        int count = 0;
         public MainPage()
         {
             InitializeComponent();

@@ -7,7 +7,6 @@ namespace AppMapDFv2.Data
     public class DataAccess
     {
         public readonly SQLite.SQLiteAsyncConnection database;
-        private object[] listObjParams;
 
         //Construtor
         public DataAccess(string dbPath)
